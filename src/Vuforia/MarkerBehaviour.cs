@@ -1,0 +1,9 @@
+namespace Vuforia
+{
+    /// <summary>
+    /// This is the Monobehaviour version of the MarkerAbstractBehaviour
+    /// </summary>
+    public class MarkerBehaviour : MarkerAbstractBehaviour
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Vuforia
+{
+    /// <summary>
+    /// This class is the behaviour version of the PropAbstractBehaviour.
+    /// It allows you to configure the type of surface to build via the inspector
+    /// </summary>
+    public class PropBehaviour : PropAbstractBehaviour
+    {
+    }
+}
