@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using updResult = zenvanor.ARC.Core.BestImagePicker.updResult;
 namespace zenvanor.ARC.Core{
 	public abstract class ATrackable : AScript, ITrackable
 	{
@@ -219,6 +220,11 @@ namespace zenvanor.ARC.Core{
 				}
 			}
 			_isUpdating = false;
+		}
+		public override void upd_Destroyed()
+		{
+			base.upd_Destroyed();
+			RemoveTrackable(this);
 		}
 		#endregion
 		#region Public methods
@@ -485,12 +491,12 @@ namespace zenvanor.ARC.Core{
 		}
 		public void PlaySound_Delayed(string name, int delay_msec)
 		{
-			AEvent ev = new qiDelayedSound(name, new TimeSpan(0,0,0,0,delay_msec), this);
+			ATimedEvent ev = new qiDelayedSound(name, new TimeSpan(0,0,0,0,delay_msec), this);
 			lbEvent.Add(ev);
 		}
 		public void DoActions_Delayed(int delay_msec, SimpleHandler arg, bool doAnyway = false)
 		{
-			AEvent ev = new qiDelayedEvent(new TimeSpan(0,0,0,0,delay_msec), arg, doAnyway);
+			ATimedEvent ev = new qiDelayedEvent(new TimeSpan(0,0,0,0,delay_msec), arg, doAnyway);
 			lbEvent.Add(ev);
 		}
 
@@ -627,6 +633,7 @@ namespace zenvanor.ARC.Core{
 		private List<AGameObject> _hiddenObjs;
 		protected AnimQueue lbAnim;
 		protected AudioQueue lbAudio;
+		protected EventPool lbEvent;
 		private bool _OnlbAudioEmptyOverloadCheckFlag;
 		private AGameObject _go_anim;
 		private AGameObject _go_audio;

@@ -20,7 +20,8 @@ namespace zenvanor.ARC.Core
             invalid_image,
             onCoolDown,
             tooFar,
-            tooShaky
+            tooShaky,
+            notEnoughTextures
         }
 
         private DateTime _last_img_query;

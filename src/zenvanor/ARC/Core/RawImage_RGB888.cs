@@ -202,10 +202,9 @@ namespace zenvanor.ARC.Core
 							var _src_rowEnd = s + imgScale * 3;
 							while (s < _src_rowEnd)
 							{
-								_pixels[s++] = _img_Data[d++];
-								_pixels[s++] = _img_Data[d++];
-								_pixels[s++] = _img_Data[d++];
-								++d;
+								_pixels[s++] = _img_Data[d];
+								_pixels[s++] = _img_Data[d + 1];
+								_pixels[s++] = _img_Data[d + 2];
 							}
 
 							x += imgScale - 1;

@@ -385,6 +385,10 @@ namespace zenvanor.ARC.Impl {
       return aGO;
     }
 
+    public override void UnloadUnusedStuff() {
+      Resources.UnloadUnusedAssets();
+    }
+
     /// <summary>
     /// All autorotation is turned off, so the screen stays in its current orientation.
     /// </summary>
