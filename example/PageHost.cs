@@ -75,7 +75,8 @@ namespace Example
 
     /// <summary>
     /// The scene of one printed page: the AR camera looking at the page's centre from height
-    /// (in page heights), leaning back by tilt degrees, and the page's image target.
+    /// (in page heights), leaning back by tilt degrees, and the page's image target, whose name
+    /// picks the page's script.
     /// </summary>
     public class PageHost
     {
@@ -89,7 +90,7 @@ namespace Example
         public ITrackableScript Script;
         int _frames;
 
-        public PageHost(Page page, float height = 0.6f, float tilt = 0f)
+        public PageHost(Page page, float height = 0.6f, float tilt = 0f, string target = "Teremok_1")
         {
             AddAssets();
             ARCamera = new GameObject("ARCamera");
@@ -99,9 +100,9 @@ namespace Example
             ARCamera.transform.eulerAngles = new Vector3(90f - tilt, 0f, 0f);
             ARCamera.AddComponent<VuforiaBehaviour>();
 
-            Target = new GameObject("Teremok_1");
+            Target = new GameObject(target);
             Tracker = Target.AddComponent<ImageTargetBehaviour>();
-            Tracker.TrackableName = "Teremok_1";
+            Tracker.TrackableName = target;
             Tracker.SetSize(new Vector2(210f, 297f));
             Target.AddComponent<MeshRenderer>();
             Target.AddComponent<MeshFilter>();

@@ -280,9 +280,49 @@ namespace zenvanor.ARC.Core
                 }
             return Sharpness;
         }
+        /// <summary>
+        /// Creates an image of this format, Wres wide and as high as keeps area's aspect, showing
+        /// area with its inside filled from its border: the pixel at fractions (u, v) is the mean
+        /// of the blend of the left and right border pixels on its row and the blend of the top
+        /// and bottom border pixels in its column. Hides what is printed inside under the paper.
+        /// </summary>
         public ARawImage FillAreaLERP(ProgressReporter pr, RectF area, int Wres)
         {
-            throw new NotImplementedException("Method not implemented yet due to ZAEBALO, sorry");
+            int W = Wres;
+            int H = (int)(area.height * Wres / area.width);
+            ARawImage ret;
+            if (GetFormat() == pixelFormat.RGBA8888)
+                ret = new RawImage_RGBA8888(W, H, this);
+            else if (GetFormat() == pixelFormat.RGB888)
+                ret = new RawImage_RGB888(W, H, this);
+            else
+                throw new Exception("No fill supported for this pixel format.");
+
+            // Border pixels are the outermost ones inside area, as in RectF.Get_Corners.
+            int left = (int)area.xMin(), right = (int)area.xMax() - 1;
+            int top = (int)area.yMin(), bottom = (int)area.yMax() - 1;
+            for (int j = 0; j < H; j++)
+            {
+                if (pr != null)
+                    pr.Report((float)j / H);
+                float v = (j + 0.5f) / H;
+                int y = top + (int)(v * (bottom - top));
+                Color32 l = GetPixel(left, y), r = GetPixel(right, y);
+                for (int i = 0; i < W; i++)
+                {
+                    float u = (i + 0.5f) / W;
+                    int x = left + (int)(u * (right - left));
+                    Color32 t = GetPixel(x, top), b = GetPixel(x, bottom);
+                    ret.SetPixel(i, j, new Color32(
+                        (byte)(((l.r + (r.r - l.r) * u) + (t.r + (b.r - t.r) * v)) / 2f),
+                        (byte)(((l.g + (r.g - l.g) * u) + (t.g + (b.g - t.g) * v)) / 2f),
+                        (byte)(((l.b + (r.b - l.b) * u) + (t.b + (b.b - t.b) * v)) / 2f),
+                        (byte)(((l.a + (r.a - l.a) * u) + (t.a + (b.a - t.a) * v)) / 2f)));
+                }
+            }
+            if (pr != null)
+                pr.Report(1f);
+            return ret;
         }
         /// <summary>
         /// Creates image from current data with extact 
