@@ -246,7 +246,7 @@ namespace zenvanor.ARC.Core
 
 			var _wResult = 0f;
 			var _hResult = 0f;
-			if (_pxWidth > _pxWidth_fromH)
+			if (_pxWidth < _pxWidth_fromH)
 			{
 				_wResult = _pxWidth;
 				_hResult = _pxHeight_fromW;
