@@ -168,7 +168,11 @@ namespace Example
         /// </summary>
         public void Frame(TrackableBehaviour.Status status)
         {
-            if (_frames++ == 0) Send("Start");
+            if (_frames++ == 0)
+            {
+                ARCamera.SendMessage("Start");
+                Target.SendMessage("Start");
+            }
             Tracker.OnTrackerUpdate(status);
             Send("Update");
             Send("LateUpdate");

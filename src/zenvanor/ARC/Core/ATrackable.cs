@@ -934,9 +934,10 @@ namespace zenvanor.ARC.Core{
 		#region overrided engine interface methods
 		public override void upd_Init()
 		{
+			// Made before base.upd_Init, whose OnInit is where scripts call RequireTexture.
+			_requiredTextures = new System.Collections.Generic.List<string>();
 			base.upd_Init();
 			_detectionState = detectionState.ReadyForRestart;
-			_requiredTextures = new System.Collections.Generic.List<string>();
 			_textures = new TextureList(_engine);
 			_detectionTime = new TimeProfiler();
 			_imgPicker = new BestImagePicker();
