@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using Example;
 using UnityEngine;
@@ -47,5 +48,26 @@ static class Scene
             Thread.Sleep(10);
         }
         return false;
+    }
+}
+
+/// <summary>
+/// A test that destroys the objects it made.
+/// </summary>
+public abstract class MadeObjects : IDisposable
+{
+    readonly List<GameObject> made = new List<GameObject>();
+
+    protected GameObject Make(string name, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        go.transform.parent = parent;
+        made.Add(go);
+        return go;
+    }
+
+    public void Dispose()
+    {
+        foreach (var go in made) UnityEngine.Object.Destroy(go);
     }
 }

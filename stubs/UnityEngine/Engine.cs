@@ -70,10 +70,7 @@ namespace UnityEngine
         public static void UnloadUnusedAssets() { }
     }
 
-    public class TextAsset : Object
-    {
-        public string text;
-    }
+    public class TextAsset : Object { }
 
     public struct Rect
     {
@@ -121,13 +118,11 @@ namespace UnityEngine
         public Vector3 origin;
         public Vector3 direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
     }
 
     public struct RaycastHit
     {
         public Collider collider;
-        public float distance;
     }
 
     public class Collider : Component
@@ -160,7 +155,6 @@ namespace UnityEngine
                 {
                     best = tmin;
                     hit.collider = c;
-                    hit.distance = tmin;
                 }
             }
             return hit.collider != null;
@@ -185,16 +179,39 @@ namespace UnityEngine
         public LightType type = LightType.Point;
     }
 
+    /// <summary>
+    /// Emits emissionRate particles a second by the wall clock while playing, up to maxParticles;
+    /// nothing moves them.
+    /// </summary>
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
         public float emissionRate = 10f;
         public float startSpeed = 5f;
         public int maxParticles = 1000;
-        public void Play() { isPlaying = true; particleCount = Math.Min(maxParticles, (int)emissionRate); }
-        public void Stop() { isPlaying = false; }
-        public void Clear() { particleCount = 0; }
+        int _kept;
+        DateTime _since;
+
+        public int particleCount
+        {
+            get { return isPlaying ? Math.Min(maxParticles, _kept + (int)(emissionRate * (DateTime.Now - _since).TotalSeconds)) : _kept; }
+        }
+        public void Play()
+        {
+            if (isPlaying) return;
+            _since = DateTime.Now;
+            isPlaying = true;
+        }
+        public void Stop()
+        {
+            _kept = particleCount;
+            isPlaying = false;
+        }
+        public void Clear()
+        {
+            _kept = 0;
+            _since = DateTime.Now;
+        }
     }
 
     public class ParticleEmitter : Component

@@ -80,7 +80,6 @@ namespace UnityEngine
         internal readonly List<Component> _components = new List<Component>();
         internal bool _inScene;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -90,7 +89,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)_components[0]; } }
-        public GameObject gameObject { get { return this; } }
 
         /// <summary>Awake, then OnEnable, run at once.</summary>
         public T AddComponent<T>() where T : Component, new()
@@ -282,7 +280,6 @@ namespace UnityEngine
             }
         }
         public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
-        public int childCount { get { return _children.Count; } }
 
         /// <summary>A direct child of that name, or null.</summary>
         public Transform FindChild(string n)

@@ -186,9 +186,5 @@ namespace UnityEngine
         }
     }
 
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
-    }
+    public class MeshFilter : Component { }
 }
