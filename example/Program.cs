@@ -73,7 +73,7 @@ namespace Example
 
             Run(Status.NOT_FOUND, 4);
             Console.WriteLine("Instance gone: " + (instance == null) + "; scan at " + page.DetState);
-            return 0;
+            return instance == null && page.DetState == detectionState.ReadyForRestart ? 0 : 1;
         }
 
         static Texture2D Part(Transform instance, string name)
