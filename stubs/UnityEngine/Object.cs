@@ -78,13 +78,11 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> _scene = new List<GameObject>();
         internal readonly List<Component> _components = new List<Component>();
-        internal bool _inScene;
 
         public GameObject(string name)
         {
             this.name = name;
             _components.Add(new Transform { _go = this });
-            _inScene = true;
             _scene.Add(this);
         }
 
@@ -158,14 +156,18 @@ namespace UnityEngine
             }
         }
 
-        internal void RemoveComponent(Component c)
+        // A behaviour that goes hears OnDisable, then OnDestroy.
+        static void Retire(Component c)
         {
             var mb = c as MonoBehaviour;
-            if (mb != null)
-            {
-                Call(mb, "OnDisable");
-                Call(mb, "OnDestroy");
-            }
+            if (mb == null) return;
+            Call(mb, "OnDisable");
+            Call(mb, "OnDestroy");
+        }
+
+        internal void RemoveComponent(Component c)
+        {
+            Retire(c);
             _components.Remove(c);
         }
 
@@ -174,19 +176,10 @@ namespace UnityEngine
             if (_destroyed) return;
             foreach (var ch in transform._children.ToArray())
                 ch.gameObject.DestroyTree();
-            foreach (var c in _components.ToArray())
-            {
-                var mb = c as MonoBehaviour;
-                if (mb != null)
-                {
-                    Call(mb, "OnDisable");
-                    Call(mb, "OnDestroy");
-                }
-            }
+            foreach (var c in _components.ToArray()) Retire(c);
             foreach (var c in _components) c._destroyed = true;
             if (transform._parent != null) transform._parent._children.Remove(transform);
             _scene.Remove(this);
-            _inScene = false;
             _destroyed = true;
         }
 
@@ -194,7 +187,6 @@ namespace UnityEngine
         internal void TakeOutOfScene()
         {
             _scene.Remove(this);
-            _inScene = false;
             foreach (Transform ch in transform) ch.gameObject.TakeOutOfScene();
         }
 
