@@ -35,8 +35,7 @@ public class OverlayMaskTests
             Assert.Equal(new[] { 256, 256 }, new[] { plane.width, plane.height });
 
             Color32 c = plane.GetPixels32()[128 * 256 + 128];
-            Transform part = host.Target.transform.FindChild("prefab_terem_1(Clone)").FindChild("Box018");
-            Color32[] main = ((Texture2D)part.GetComponent<Renderer>().sharedMaterial.mainTexture).GetPixels32();
+            Color32[] main = Scene.PartTexture(host, "Box018").GetPixels32();
             Color32 l = main[256 * 512], r = main[256 * 512 + 511], t = main[256], b = main[511 * 512 + 256];
             Assert.InRange(c.r, Math.Min(Math.Min(l.r, r.r), Math.Min(t.r, b.r)), Math.Max(Math.Max(l.r, r.r), Math.Max(t.r, b.r)));
             Assert.InRange(c.g, Math.Min(Math.Min(l.g, r.g), Math.Min(t.g, b.g)), Math.Max(Math.Max(l.g, r.g), Math.Max(t.g, b.g)));

@@ -37,6 +37,13 @@ static class Scene
         return page;
     }
 
+    /// <summary>The texture on a part of the host's Teremok model.</summary>
+    public static Texture2D PartTexture(PageHost host, string part)
+    {
+        Transform inst = host.Target.transform.FindChild("prefab_terem_1(Clone)");
+        return (Texture2D)inst.FindChild(part).GetComponent<Renderer>().sharedMaterial.mainTexture;
+    }
+
     /// <summary>Frames under one status until the condition holds; false if it never does.</summary>
     public static bool Run(PageHost host, TrackableBehaviour.Status status, Func<bool> until, double seconds = 5)
     {

@@ -102,11 +102,7 @@ public class ScriptCallTests : IDisposable
 
     Texture2D Native(ATexture2D t) { return ((UnityTexture2D)t).getNativeTexture(); }
 
-    Texture2D PartTexture(string part)
-    {
-        Transform inst = Host.Target.transform.FindChild("prefab_terem_1(Clone)");
-        return (Texture2D)inst.FindChild(part).GetComponent<Renderer>().sharedMaterial.mainTexture;
-    }
+    Texture2D PartTexture(string part) { return Scene.PartTexture(Host, part); }
 
     static void AddTexture(string path, TextureFormat format)
     {

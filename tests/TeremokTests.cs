@@ -29,10 +29,7 @@ public class TeremokTests : IDisposable
 
     Transform Instance { get { return host.Target.transform.FindChild("prefab_terem_1(Clone)"); } }
 
-    Texture2D PartTexture(string part)
-    {
-        return (Texture2D)Instance.FindChild(part).GetComponent<Renderer>().sharedMaterial.mainTexture;
-    }
+    Texture2D PartTexture(string part) { return Scene.PartTexture(host, part); }
 
     void Scan()
     {
