@@ -94,12 +94,7 @@ namespace UnityEngine
             var c = new T();
             c._go = this;
             _components.Add(c);
-            var mb = c as MonoBehaviour;
-            if (mb != null)
-            {
-                Call(mb, "Awake");
-                Call(mb, "OnEnable");
-            }
+            Wake(c);
             return c;
         }
 
@@ -156,6 +151,15 @@ namespace UnityEngine
             }
         }
 
+        // A behaviour that comes hears Awake, then OnEnable.
+        static void Wake(Component c)
+        {
+            var mb = c as MonoBehaviour;
+            if (mb == null) return;
+            Call(mb, "Awake");
+            Call(mb, "OnEnable");
+        }
+
         // A behaviour that goes hears OnDisable, then OnDestroy.
         static void Retire(Component c)
         {
@@ -210,11 +214,7 @@ namespace UnityEngine
 
         internal void AwakeTree()
         {
-            foreach (var c in _components.ToArray())
-            {
-                var mb = c as MonoBehaviour;
-                if (mb != null) { Call(mb, "Awake"); Call(mb, "OnEnable"); }
-            }
+            foreach (var c in _components.ToArray()) Wake(c);
             foreach (Transform ch in transform) ch.gameObject.AwakeTree();
         }
     }
