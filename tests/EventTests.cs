@@ -52,6 +52,30 @@ public class EventTests
         Assert.Equal("qiDelayedEvent", emptyAfter);
     }
 
+    // A subclass with no name that cleans up in its end hook.
+    class Chore : AQueueItem
+    {
+        public int ends;
+        public Chore() : base(false) { }
+        protected override void _Start() { }
+        public override bool canStart { get { return true; } }
+        public override bool isFinished { get { return false; } }
+        protected override void _End() { ends++; }
+    }
+
+    [Fact]
+    public void EventQueue_CeasesAnUnnamedHead_AndRunsItsEndHook()
+    {
+        var queue = new EventQueue();
+        var chore = new Chore();
+        queue.Queue_Item(chore);
+        Assert.True(chore.isPlaying);
+
+        queue.Cease();
+        Assert.True(queue.IsEmpty());
+        Assert.Equal(1, chore.ends);
+    }
+
     [Fact]
     public void qiFloatTween_RisesFromZeroToOne_ThenFinishes()
     {

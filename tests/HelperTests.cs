@@ -96,6 +96,13 @@ public class HelperTests
         Color32 picked = img.getBestSaturation_Cross(0.5f, 0.5f, 0.2f);
         Assert.InRange(picked.r, 199, 200);
         Assert.InRange(picked.g, 29, 30);
+
+        // Red only below and left of the line that rises from (0.1, 0.1) to (0.4, 0.4); its
+        // mirror, falling from (0.1, 0.4), misses it.
+        img.Fill(new Color32(128, 128, 128, 255));
+        for (int y = 16; y < 20; y++)
+            for (int x = 0; x < 5; x++) img.SetPixel(x, y, new Color32(200, 30, 30, 255));
+        Assert.InRange(((Color32)img.getBestSaturation_Line(0.1f, 0.1f, 0.4f, 0.4f)).r, 199, 200);
     }
 
     [Fact]

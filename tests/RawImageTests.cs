@@ -90,6 +90,8 @@ public class RawImageTests
         Assert.Equal(img.GetPixel(12, 12).g, copy.GetPixel(12, 12).g);
         Assert.Same(img.TransCoords, copy.TransCoords);
         Assert.Equal(new[] { 100, 80 }, new[] { copy.Width, copy.Height });
+
+        Assert.True(ARawImage.Create(pixelFormat.RGB888, 0, 0, 0, null, null).Clone().isEmpty);
     }
 
     static RawImage_RGB888 Plain(int size, byte v)

@@ -80,6 +80,7 @@ namespace zenvanor.ARC.Core
 		internal virtual void End()
 		{
 			if (OnEnd != null) OnEnd();
+			_End();
 		}
 
 		internal virtual void Update()

@@ -146,7 +146,8 @@ namespace zenvanor.ARC.Core
                 throw new Exception("No clone method supported for this pixel format.");
             // The pixel array is duplicated so the clone can be changed without touching this
             // image.
-            new_image._pixels = (byte[])_pixels.Clone();
+            if (_pixels != null)
+                new_image._pixels = (byte[])_pixels.Clone();
             return new_image;
         }
         /// <summary>
@@ -420,11 +421,11 @@ namespace zenvanor.ARC.Core
             if (len <= 1)
                 len = 2;
             ColorHSL clr = ColorHSL.black;
-            float step_x = Mathf.Abs(x2 - x1) / len;
-            float step_y = Mathf.Abs(y2 - y1) / len;
-            float offs_x = Mathf.Min(x1, x2);
+            float step_x = (x2 - x1) / len;
+            float step_y = (y1 - y2) / len;
+            float offs_x = x1;
             // The y axis is flipped, so y = 1 is pixel row 0.
-            float offs_y = Mathf.Min(1 - y1, 1 - y2);
+            float offs_y = 1 - y1;
             for (int i = 0; i < len; i++)
             {
                 Color32 c = GetPixel((int)(Width * (offs_x + (step_x * i))), (int)(Height * (offs_y + (step_y * i))));

@@ -1018,7 +1018,7 @@ namespace zenvanor.ARC.Core{
 		public void SetTexture_tryPooled(string objName, string pooledName, string resName)
 		{
 			ATexture2D tex;
-			if (TexPool.Stores(pooledName)) {
+			if (TexPool != null && TexPool.Stores(pooledName)) {
 				tex = TexPool.Find(pooledName);
 			} else {
 				// Order is the pool, then commons, then the own bundle. Missing everywhere throws.
@@ -1031,7 +1031,7 @@ namespace zenvanor.ARC.Core{
 		}
 		public void SetTexture_tryPooled(string objName, string pooledName, ATexture2D tex, int matNum)
 		{
-			if (TexPool.Stores(pooledName))
+			if (TexPool != null && TexPool.Stores(pooledName))
 			{
 				SetTexture(objName, TexPool.Find(pooledName), matNum);
 			}

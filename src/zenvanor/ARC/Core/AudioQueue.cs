@@ -11,7 +11,7 @@ namespace zenvanor.ARC.Core
 		{
 			_its = its;
 			if (src == null)
-				src = its.Comp_Audio;
+				_src = its.Comp_Audio;
 			else
 				_src = src;
 		}

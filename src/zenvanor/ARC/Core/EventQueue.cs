@@ -189,7 +189,7 @@ namespace zenvanor.ARC.Core
 			AQueueItem it = items[0];
 
 			//this scheme might happen if cease is called twice times in a row
-			if (_lastCeased == it.Name) return; //this happens with unity scripts from time to time
+			if (it.Name != string.Empty && _lastCeased == it.Name) return; //this happens with unity scripts from time to time
 
 			//We got the valid item, so store it's name in order to cut it next time it's queued 
 			_lastCeased = it.Name;

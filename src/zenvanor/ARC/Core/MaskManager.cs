@@ -35,6 +35,8 @@ namespace zenvanor.ARC.Core
         public RawImage_Aplha8 Find_A8(string name)
         {
             ARawImage ret = Find(name);
+            if (ret == null)
+                throw new System.Exception("Texture " + name + " was never acquired.");
             // Only Alpha8 images may be handed out as masks; any other format throws.
             if (ret.GetFormat() != pixelFormat.Alpha8)
                 throw new System.Exception("Texture " + name + " ain't no alpha8, pal.");

@@ -165,9 +165,9 @@ namespace zenvanor.ARC.Core
 			var _img_YPosInt = Height - (int) (Height * yPos) - image.Height * imgScale;
 			var _img_XmaxInt = _img_XPosInt + image.Width * imgScale;
 			var _img_YmaxInt = _img_YPosInt + image.Height * imgScale;
-			// Only the right and bottom edges are tested here; xPos in 0..1 keeps the left edge at
-			// column 0 or beyond.
-			if (_img_XmaxInt > Width || _img_YmaxInt > Height) throw new Exception("OverprintImage: Out of border!");
+			// xPos in 0..1 keeps the left edge at column 0 or beyond, so the other three edges are
+			// tested here.
+			if (_img_XmaxInt > Width || _img_YmaxInt > Height || _img_YPosInt < 0) throw new Exception("OverprintImage: Out of border!");
 			var _img_Stride = image.Width * 4;
 			var _img_Data = image.getRawData();
 			// The shift turns a destination offset into a source offset: with scale 4, x = 13
@@ -291,7 +291,7 @@ namespace zenvanor.ARC.Core
 			var _mask_YPosInt = Height - (int) (Height * yPos) - printMask.Height * maskScale;
 			var _mask_XmaxInt = _mask_XPosInt + printMask.Width * maskScale;
 			var _mask_YmaxInt = _mask_YPosInt + printMask.Height * maskScale;
-			if (_mask_XmaxInt > Width || _mask_YmaxInt > Height) throw new Exception("OverprintColor: Out of border!");
+			if (_mask_XmaxInt > Width || _mask_YmaxInt > Height || _mask_YPosInt < 0) throw new Exception("OverprintColor: Out of border!");
 			var _m_Stride = printMask.Width;
 			var _m_RawData = printMask.getRawData();
 			var _scaleShift = (int) Math.Log(maskScale, 2);
