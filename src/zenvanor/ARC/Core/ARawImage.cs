@@ -92,13 +92,13 @@ namespace zenvanor.ARC.Core
                 return 0f;
             // Measured across the middle of the marker, from the midpoint of the left edge to the
             // midpoint of the right edge.
-            return Vector2.Distance((Vector2)TransCoords.Translate(0f, 0.5f), (Vector2)TransCoords.Translate(1f, 0.5f));
+            return Vector2.Distance(TransCoords.Translate(0f, 0.5f), TransCoords.Translate(1f, 0.5f));
         }
         public virtual float getMarkerPxHeight()
         {
             if (TransCoords == null)
                 return 0f;
-            return Vector2.Distance((Vector2)TransCoords.Translate(0.5f, 0), (Vector2)TransCoords.Translate(0.5f, 1f));
+            return Vector2.Distance(TransCoords.Translate(0.5f, 0), TransCoords.Translate(0.5f, 1f));
         }
         /// <summary>
         /// Initializes non-memory image.
@@ -184,11 +184,11 @@ namespace zenvanor.ARC.Core
         public RectF getROI()
         {
             // Bounding box of the four projected marker corners. TransCoords must be set.
-            Vector3 p1 = (Vector3)TransCoords.Translate(0, 0);
+            Vector3 p1 = TransCoords.Translate(0, 0);
             RectF aux = new RectF(p1.x, p1.y, 0, 0);
-            aux = aux.Append((Vector2)TransCoords.Translate(0, 1));
-            aux = aux.Append((Vector2)TransCoords.Translate(1, 1));
-            aux = aux.Append((Vector2)TransCoords.Translate(1, 0));
+            aux = aux.Append(TransCoords.Translate(0, 1));
+            aux = aux.Append(TransCoords.Translate(1, 1));
+            aux = aux.Append(TransCoords.Translate(1, 0));
 
             // Each size grows by one so the box includes the pixel at its far edge.
             aux.width = aux.width + 1;
@@ -229,8 +229,8 @@ namespace zenvanor.ARC.Core
         /// </summary>
         public virtual float CalcSharpness(int resX, int resY)
         {
-            float maxX = (float)(Width - 1);
-            float maxY = (float)(Height - 1);
+            float maxX = Width - 1;
+            float maxY = Height - 1;
             float start = 0;
             float stop = 1;
 
@@ -246,7 +246,7 @@ namespace zenvanor.ARC.Core
                 for (float j = start; j < stop; j += stepY)
                 {
                     checked_amount++;
-                    Vector2 trans = (Vector2)TransCoords.Translate(i, j);
+                    Vector2 trans = TransCoords.Translate(i, j);
                     int x = (int)trans.x;
                     int y = (int)trans.y;
                     int index = y * _stride + x * unit;

@@ -836,7 +836,7 @@ namespace zenvanor.ARC.Core{
 							// Overrides of PrepareTextures run on this worker thread, where
 							// Unity's API cannot be used. Texture creation is left for
 							// ConvertImages2Tex on the main thread.
-							PrepareTextures((ARawImage)_pre_texture, maskManager, _textures);
+							PrepareTextures(_pre_texture, maskManager, _textures);
 							if ((_tParams.isUsingOverlayPlaneMask))
 								_detectionState = detectionState.TexturePrepared;
 							else

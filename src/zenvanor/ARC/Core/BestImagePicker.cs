@@ -120,9 +120,9 @@ namespace zenvanor.ARC.Core
                 return updResult.wrongAngle;
             }
 
-            Vector2 p0 = (Vector2)img.TransCoords.Translate(0, 0);
-            Vector2 p1 = (Vector2)img.TransCoords.Translate(1, 0);
-            Vector2 p2 = (Vector2)img.TransCoords.Translate(0, 1);
+            Vector2 p0 = img.TransCoords.Translate(0, 0);
+            Vector2 p1 = img.TransCoords.Translate(1, 0);
+            Vector2 p2 = img.TransCoords.Translate(0, 1);
 
             float max = Mathf.Max(Vector2.Distance(p0, p1), Vector2.Distance(p0, p2));
 
@@ -138,7 +138,7 @@ namespace zenvanor.ARC.Core
             img.CalcSharpness(80, 80);
             _images.Add(img);
             // Each accepted frame adds 0.2 to the reported progress.
-            __prog.Report(((float)_images.Count) / 5f);
+            __prog.Report(_images.Count / 5f);
 
             if (_images.Count < 5)
             {

@@ -188,9 +188,9 @@ namespace zenvanor.ARC.Core
             }
 
             hsl.s = delta / max;
-            if ((float)arg.r == max)
+            if (arg.r == max)
                 hsl.h = (arg.g - arg.b) / delta + ((arg.g < arg.b) ? 6 : 0);
-            else if ((float)arg.g == max)
+            else if (arg.g == max)
                 hsl.h = 2 + (arg.b - arg.r) / delta;
             else
                 hsl.h = 4 + (arg.r - arg.g) / delta;

@@ -259,7 +259,7 @@ namespace zenvanor.ARC.Impl
             GameObject go = ((UnityGameObject)where).getNativeGO();
             // Passing false skips inactive children; Renderer.material gives each renderer its own
             // material copy.
-            Renderer[] rends = (Renderer[])go.GetComponentsInChildren<Renderer>(false);
+            Renderer[] rends = go.GetComponentsInChildren<Renderer>(false);
             foreach (Renderer r in rends)
                 r.material.mainTexture = t;
         }

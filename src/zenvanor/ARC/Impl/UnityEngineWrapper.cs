@@ -96,7 +96,7 @@ namespace zenvanor.ARC.Impl {
     /// </summary>
     public override Core.AGameObject getGObyScreenPoint(Vector2 ScreenPXcoords) {
       RaycastHit hit;
-      Ray ray = ((UnityGameObject)getMainCamera()).getNativeGO().GetComponent<Camera>().ScreenPointToRay((Vector3)ScreenPXcoords);
+      Ray ray = ((UnityGameObject)getMainCamera()).getNativeGO().GetComponent<Camera>().ScreenPointToRay(ScreenPXcoords);
       if (Physics.Raycast(ray, out hit)) {
         return getGOWrapper(hit.collider.gameObject);
       }
