@@ -415,8 +415,7 @@ namespace zenvanor.ARC.Core
         {
             // Coordinates are fractions of the image. Length in pixels sets the sample count: with
             // a 320 by 240 image, going from (0, 0) to (0.5, 0) gives 160 samples.
-            float fpx = Mathf.Sqrt(Width * Width * (x2 - x1) * (x2 - x1) + Height * Height * (y2 - y1) * (y2 - y1));
-            int len = (int)(fpx);
+            int len = (int)Mathf.Sqrt(Width * Width * (x2 - x1) * (x2 - x1) + Height * Height * (y2 - y1) * (y2 - y1));
             // At least two samples are taken even for a zero-length line.
             if (len <= 1)
                 len = 2;

@@ -754,9 +754,7 @@ namespace zenvanor.ARC.Core{
 		}
 		private updResult _PaintableState_Update()
 		{
-			string anID = "prog";
-			var pval = _progInfo.getProgress();
-			DebugParamsDisplay_Update(anID, pval.ToString());
+			DebugParamsDisplay_Update("prog", _progInfo.getProgress().ToString());
 			// Each call advances at most one stage. The order is ReadyForRestart, FrameObtained,
 			// Waiting, TextureExtracted, Waiting, TexturePrepared (mask only), PlaneExtracted,
 			// AllApplied. lbReset returns it to ReadyForRestart.

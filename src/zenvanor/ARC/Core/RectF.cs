@@ -103,8 +103,7 @@ namespace zenvanor.ARC.Core
 		public Vector2 PointToNormalized(Vector2 p)
 		{
 			// A zero width or height gives infinities or NaN.
-			var _tmp = new Vector2((p.x - xMin())/width, (p.y - yMin())/height);
-			return _tmp;
+			return new Vector2((p.x - xMin())/width, (p.y - yMin())/height);
 		}
 
 		/// <summary>

@@ -511,11 +511,8 @@ namespace zenvanor.ARC.Impl {
     private static TextAsset LoadTextAsset(string bundle, string name) {
       if (bundle != string.Empty)
         bundle += "/";
-      
-      string path = bundle + name;
-      TextAsset loaded = (TextAsset)Resources.Load(path);
 
-      return loaded;
+      return (TextAsset)Resources.Load(bundle + name);
     }
 
     public override ATexture2D Acquire_ATexture2d(string bundle_name, string asset_name) {

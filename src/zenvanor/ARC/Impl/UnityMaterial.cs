@@ -61,10 +61,8 @@ namespace zenvanor.ARC.Impl
         
         public override ARC.Core.ATexture2D getMainTexture()
         {
-            UnityEngine.Texture tex = _mat.mainTexture;
-
             // The cast assumes the wrapper returned for a texture is an ATexture2D.
-            return (ARC.Core.ATexture2D)UnityEngineWrapper.Main.getWrapper(tex);
+            return (ARC.Core.ATexture2D)UnityEngineWrapper.Main.getWrapper(_mat.mainTexture);
         }
         
         public override Vector2 getMainTextureOffset() { return _mat.mainTextureOffset; }
