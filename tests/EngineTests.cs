@@ -121,7 +121,7 @@ public class EngineTests : MadeObjects
         c.setPosition_rel(0, 0, 1);
         Assert.Equal(new Vector3(2, 0, 0), c.getPosition_abs());
         c.setRotation_abs(0, 90, 0);
-        Assert.Equal(new Vector3(0, 0, 0), c.getRotation_rel());
+        Assert.Equal(Vector3.zero, c.getRotation_rel());
         c.setRotation_rel(0, 90, 0);
         Assert.Equal(new Vector3(0, 180, 0), c.getRotation_abs());
         c.setScale_rel(2, 3, 4);

@@ -79,7 +79,7 @@ namespace zenvanor.ARC.Core{
 		{
 			return _tParams;
 		}
-		public TimeSpan markerLossTime { get { return (IsTracking()) ? (new TimeSpan(0, 0, 0)) : (DateTime.Now.Subtract(_lostScince)); } }
+		public TimeSpan markerLossTime { get { return (IsTracking()) ? TimeSpan.Zero : (DateTime.Now.Subtract(_lostScince)); } }
 		public AGameObject GO_Plane { get { if (_go_plane == null) return null; if (!_go_plane.isAlive()) return null; return _go_plane; } }
 		#endregion
 		#region Public methods - engine interface
@@ -386,8 +386,8 @@ namespace zenvanor.ARC.Core{
 				return;
 			}
 
-			GO_Instance.setPosition_rel(new Vector3(0,0,0));
-			GO_Instance.setScale_rel(new Vector3(1,1,1));
+			GO_Instance.setPosition_rel(Vector3.zero);
+			GO_Instance.setScale_rel(Vector3.one);
 		}
 
 		public Vector3 Translate_TargetToWorld(Vector2 target)
